@@ -39,15 +39,15 @@ namespace Open_Locally
         private Label InvokeThread_l3 = new Label();
         private Label InvokeThread_l4 = new Label();
         private Process File_Open_Process = null;
-        private static string FileExtensionImagesPath = AppDomain.CurrentDomain.BaseDirectory + "\\File_Images\\";
+        private static string FileExtensionImagesPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "File_Images") + System.IO.Path.DirectorySeparatorChar;
         private PictureBox pB = new PictureBox();
         private DownloadFileStreamToObjectRequest oDownloadFileStreamToObjectRequest = new DownloadFileStreamToObjectRequest();
         private DownloadFileStreamToObjectResponse oDownloadFileStreamToObjectResponse = new DownloadFileStreamToObjectResponse();
         private NotifyIcon NotifyIcon = new NotifyIcon();
-        private static string SyncSuccess = AppDomain.CurrentDomain.BaseDirectory + "\\Notify\\sync_success.png";
-        private static string staticImage = AppDomain.CurrentDomain.BaseDirectory + "\\Notify\\static.png";
-        private static string errorImage = AppDomain.CurrentDomain.BaseDirectory + "\\Notify\\error.png";
-        private static string infoImage = AppDomain.CurrentDomain.BaseDirectory + "\\Notify\\info.png";
+        private static string SyncSuccess = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Notify", "sync_success.png");
+        private static string staticImage = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Notify", "static.png");
+        private static string errorImage = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Notify", "error.png");
+        private static string infoImage = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Notify", "info.png");
 
         private Bitmap[] bmps = new Bitmap[4];
         private string token = string.Empty;
@@ -63,7 +63,7 @@ namespace Open_Locally
         private int checkUpdate = 0;
         private bool desposeFileCheck = false;
         private string filePath = string.Empty;
-        private string tempFolderPath = System.IO.Path.GetTempPath() + "\\CyvoTro_LaunchPad_Agent\\";
+        private string tempFolderPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "CyvoTro_LaunchPad_Agent") + System.IO.Path.DirectorySeparatorChar;
         private string protocolName = "cyvotro";
         private string dotFileText = "";
         private string QueryToken = string.Empty;
@@ -145,14 +145,14 @@ namespace Open_Locally
                             DownloadFileStreamToObjectResponse oDownloadFileStreamToObjectResponse = new DownloadFileStreamToObjectResponse();
                             filename = oDownloadFileStreamToObjectRequest.filename;
                             string ext = System.IO.Path.GetExtension(filename);
-                            ext = (FileExtensionImagesPath + "\\" + ext.Substring(1, ext.Length - 1) + ".png");
+                            ext = (FileExtensionImagesPath + ext.Substring(1, ext.Length - 1) + ".png");
                             if (File.Exists(ext))
                             {
                                 pB.ImageLocation = ext;
                             }
                             else
                             {
-                                pB.ImageLocation = FileExtensionImagesPath + "\\unknown.png";
+                                pB.ImageLocation = FileExtensionImagesPath + "unknown.png";
                             }
 
                             oDownloadFileStreamToObjectResponse = getDownloadActionCall(oDownloadFileStreamToObjectRequest, "UPLOAD");
@@ -712,7 +712,7 @@ namespace Open_Locally
                 {
                     if (!FileProtocolDeclaration(extension))
                     {
-                        string pathDotnetCoreExeFolder = Path.GetTempPath() + "\\CyvoTro_LaunchPad_Agent\\";
+                        string pathDotnetCoreExeFolder = Path.Combine(Path.GetTempPath(), "CyvoTro_LaunchPad_Agent") + System.IO.Path.DirectorySeparatorChar;
                         if (!Directory.Exists(pathDotnetCoreExeFolder))
                         {
                             Directory.CreateDirectory(pathDotnetCoreExeFolder);

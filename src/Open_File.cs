@@ -18,6 +18,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Reflection;
 using Microsoft.VisualBasic.FileIO;
+using CyvoTro;
 
 namespace Open_Locally
 {
@@ -25,14 +26,14 @@ namespace Open_Locally
     {
         
         private String filePath = String.Empty;
-        private String tempFolderPath = System.IO.Path.GetTempPath() + "\\CyvoTro_LaunchPad_Agent\\";
+        private String tempFolderPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "CyvoTro_LaunchPad_Agent") + System.IO.Path.DirectorySeparatorChar;
         private static ProgressBar[] ProgressBarArray = new ProgressBar[1];
         private static Label[] FileNameArray = new Label[1];
         private static Label[] FileDownloadingArray = new Label[1];
         public static int i = 0;
         private DownloadFileStreamToObjectRequest oDownloadFileRequest = new DownloadFileStreamToObjectRequest();
-        private static String FileExtensionImagesPath = AppDomain.CurrentDomain.BaseDirectory + "\\File_Images\\";
-        private static String NotifyIcons = AppDomain.CurrentDomain.BaseDirectory + "\\Notify\\";
+        private static String FileExtensionImagesPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "File_Images") + System.IO.Path.DirectorySeparatorChar;
+        private static String NotifyIcons = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Notify") + System.IO.Path.DirectorySeparatorChar;
         private static Panel[] PanelBox = new Panel[100];
         private static String WebsiteLink = Properties.CommonMessages.BetaWebsiteLink;
         private static String GoToFileHistory = String.Empty;
@@ -82,6 +83,8 @@ namespace Open_Locally
             this.GoToFiles.Size = new System.Drawing.Size(410, GoToFiles.Height);
             version.Text = "v" + Properties.CommonMessages.version;
             CyvoTroNotify.Visible = false;
+            // Set before the window exists: set in Load, it recreates the handle and Mono raises Load again.
+            this.ShowInTaskbar = false;
             Application.ApplicationExit += new EventHandler(this.OnApplicationExit);
         }
 
@@ -118,7 +121,6 @@ namespace Open_Locally
                     this.menuItem1.Text = "E&xit";
                     this.menuItem1.Click += new System.EventHandler(this.addMenuItem_Click);
                     this.CyvoTroNotify.ContextMenu = this.contextMenu1;
-                    this.ShowInTaskbar = false;
                     this.BackColor = Color.White;
                     this.Text = "";
                     this.FileBoxPanel.Location = new System.Drawing.Point(0, 52);
@@ -189,13 +191,13 @@ namespace Open_Locally
                             foreach (var x in o1)
                             {
                                 if (x.Key == "process")
-                                    oPingcallBack.process = string.Concat(x.Value);
+                                    oPingcallBack.process = Convert.ToString(x.Value);
                                 if (x.Key == "token")
-                                    oPingcallBack.token=string.Concat(x.Value);
+                                    oPingcallBack.token=Convert.ToString(x.Value);
                                 if (x.Key == "apiurl")
-                                    oPingcallBack.apiurl = string.Concat(x.Value);
+                                    oPingcallBack.apiurl = Convert.ToString(x.Value);
                                 if (x.Key == "signature")
-                                    oPingcallBack.signature = string.Concat(x.Value);
+                                    oPingcallBack.signature = Convert.ToString(x.Value);
                             }
                             o1.Remove("signature");
                             apires = JsonConvert.SerializeObject(o1);
@@ -346,16 +348,16 @@ namespace Open_Locally
 
                 foreach (var x in o1)
                 {
-                    if (x.Key == "rest_service") oDownloadFileStreamToObjectRequest.rest_service = string.Concat(x.Value);
-                    if (x.Key == "type") oDownloadFileStreamToObjectRequest.type = string.Concat(x.Value);
-                    if (x.Key == "file_id") oDownloadFileStreamToObjectRequest.file_id = string.Concat(x.Value);
-                    if (x.Key == "token") oDownloadFileStreamToObjectRequest.token = string.Concat(x.Value);
-                    if (x.Key == "parentfolder_id") oDownloadFileStreamToObjectRequest.parentfolder_id = string.Concat(x.Value);
+                    if (x.Key == "rest_service") oDownloadFileStreamToObjectRequest.rest_service = Convert.ToString(x.Value);
+                    if (x.Key == "type") oDownloadFileStreamToObjectRequest.type = Convert.ToString(x.Value);
+                    if (x.Key == "file_id") oDownloadFileStreamToObjectRequest.file_id = Convert.ToString(x.Value);
+                    if (x.Key == "token") oDownloadFileStreamToObjectRequest.token = Convert.ToString(x.Value);
+                    if (x.Key == "parentfolder_id") oDownloadFileStreamToObjectRequest.parentfolder_id = Convert.ToString(x.Value);
                     if (x.Key == "filename")
                     {
-                        oDownloadFileStreamToObjectRequest.filename = string.Concat(x.Value);
+                        oDownloadFileStreamToObjectRequest.filename = Convert.ToString(x.Value);
                     }    
-                    if (x.Key == "can_write") oDownloadFileStreamToObjectRequest.can_write = string.Concat(x.Value);
+                    if (x.Key == "can_write") oDownloadFileStreamToObjectRequest.can_write = Convert.ToString(x.Value);
                 }
                 if (oDownloadFileStreamToObjectRequest.rest_service == "")
                 {

@@ -8,6 +8,7 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using log4net;
+using Microsoft.VisualBasic.ApplicationServices;
 
 namespace Open_Locally
 {
@@ -211,6 +212,41 @@ namespace Open_Locally
                 MessageBox.Show("Repair setup  with  administrative rights. Installation Unsuccess");
                 Application.Exit();
             }
+        }
+    }
+
+    /// <summary>
+    /// The start: the browser runs the program with the whole link as its only argument.
+    /// </summary>
+    static class Program
+    {
+        [STAThread]
+        static void Main(string[] args)
+        {
+            log4net.Config.XmlConfigurator.Configure();
+            new SingleInstanceApplication().Run(args);
+        }
+    }
+
+    /// <summary>
+    /// One agent runs at a time: a later start hands its link to the running window, which adds a
+    /// row for it, and ends.
+    /// </summary>
+    class SingleInstanceApplication : WindowsFormsApplicationBase
+    {
+        public SingleInstanceApplication()
+        {
+            IsSingleInstance = true;
+        }
+
+        protected override void OnCreateMainForm()
+        {
+            MainForm = new Open_File(CommandLineArgs.Count > 0 ? CommandLineArgs[0] : "");
+        }
+
+        protected override void OnStartupNextInstance(StartupNextInstanceEventArgs e)
+        {
+            ((Open_File)MainForm).NewFileInstance(e.CommandLine[0]);
         }
     }
 }
