@@ -722,7 +722,7 @@ namespace Open_Locally
                             InvokeThread_l2.Text = CommonMessages.DefaultProgramNotFound;
 
                             Process p = new Process();
-                            p.StartInfo.FileName = pathDotnetCoreExeFolder;
+                            p.StartInfo = Program.ShellOpen(pathDotnetCoreExeFolder);
                             p.Start();
                             return;
                         }
@@ -733,17 +733,18 @@ namespace Open_Locally
 
                 fileBefore = File.ReadAllBytes(filePath);
 
-                File_Open_Process.StartInfo.FileName = filePath;
+                File_Open_Process.StartInfo = Program.ShellOpen(filePath);
                 File_Open_Process.StartInfo.Verb = "Open";
                 File_Open_Process.StartInfo.CreateNoWindow = false;
 
                 File_Open_Process.EnableRaisingEvents = true;
+                File_Open_Process.SynchronizingObject = ParentForm;
                 File_Open_Process.Exited += new EventHandler(FileProcess_Exited);
 
                 Thread separate = new Thread(separateThreadStart);
                 separate.Start();
 
-                FileToBeUpload = new System.Threading.Timer((eNotify) => { CheckNeedToBEUpload(); }, null, TimeSpan.Zero, TimeSpan.FromMilliseconds((3000)));
+                FileToBeUpload = new System.Threading.Timer((eNotify) => { ParentForm.BeginInvoke((MethodInvoker)CheckNeedToBEUpload); }, null, TimeSpan.Zero, TimeSpan.FromMilliseconds((3000)));
             }
             catch (Exception ex)
             {
@@ -827,7 +828,7 @@ namespace Open_Locally
                 {
 
                     Process p = new Process();
-                    p.StartInfo.FileName = localFilePath;
+                    p.StartInfo = Program.ShellOpen(localFilePath);
                     p.Start();
 
                 }
@@ -1149,7 +1150,8 @@ namespace Open_Locally
                     InvokeThread_l2.Text = CommonMessages.FileIsUpdatingOnServer;
                 }
                 double bytesIn = double.Parse(e.BytesSent.ToString());
-                double totalBytes = double.Parse(e.TotalBytesToSend.ToString());
+                // Mono reports the total to send as -1; the file being uploaded is that total.
+                double totalBytes = e.TotalBytesToSend > 0 ? e.TotalBytesToSend : fileAfter.Length;
                 double percentage = bytesIn / totalBytes * 100;
                 InvokeThread_pb.Value = int.Parse(Math.Truncate(percentage).ToString());
                 InvokeThread_l4.Text = BytesToString(bytesIn);

@@ -613,22 +613,22 @@ namespace Open_Locally
                         if (!oDownloadFileRequest.rest_service.StartsWith("http://beta"))
                         {
                             GoToFileHistory = Properties.CommonMessages.LiveWebsiteLink;
-                            System.Diagnostics.Process.Start(GoToFileHistory);
+                            System.Diagnostics.Process.Start(Program.ShellOpen(GoToFileHistory));
                         }
                         else
                         {
                             GoToFileHistory = Properties.CommonMessages.BetaWebsiteLink;
-                            System.Diagnostics.Process.Start(GoToFileHistory);
+                            System.Diagnostics.Process.Start(Program.ShellOpen(GoToFileHistory));
                         }
                     }
                     else
                     {
-                        System.Diagnostics.Process.Start(Properties.CommonMessages.LiveWebsiteLink);
+                        System.Diagnostics.Process.Start(Program.ShellOpen(Properties.CommonMessages.LiveWebsiteLink));
                     }
                 }
                 else
                 {
-                    System.Diagnostics.Process.Start(GoToFileHistory);
+                    System.Diagnostics.Process.Start(Program.ShellOpen(GoToFileHistory));
                 }
             }
             catch (Exception ex)

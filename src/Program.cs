@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Configuration.Install;
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 using log4net;
@@ -225,6 +226,17 @@ namespace Open_Locally
         {
             log4net.Config.XmlConfigurator.Configure();
             new SingleInstanceApplication().Run(args);
+        }
+
+        /// <summary>
+        /// What opens a document, folder or URL in the desktop's default program: the shell on
+        /// Windows, xdg-open elsewhere (Mono's shell execute cannot open them there).
+        /// </summary>
+        public static ProcessStartInfo ShellOpen(string target)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                return new ProcessStartInfo(target);
+            return new ProcessStartInfo("xdg-open", "\"" + target + "\"") { UseShellExecute = false };
         }
     }
 
