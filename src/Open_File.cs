@@ -207,7 +207,10 @@ namespace Open_Locally
                             {
                                 Application.Exit();
                             }
-                            PingService oPingService = new PingService(oPingcallBack);
+                            else
+                            {
+                                PingService oPingService = new PingService(oPingcallBack);
+                            }
                         } 
                     }
                     oDownloadFileStreamToObjectRequest.token = "";
@@ -773,6 +776,8 @@ namespace Open_Locally
         }
         private void OnApplicationExit(object sender, EventArgs e)
         {
+            if (!Directory.Exists(tempFolderPath))
+                return;
             string[] files = Directory.GetFiles(tempFolderPath);
             foreach (var filePath in files)
             {
