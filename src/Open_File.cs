@@ -491,8 +491,10 @@ namespace Open_Locally
         {
             if (e.Button == MouseButtons.Left)
             {
+                // A hidden window is shown even where it is not minimized (hidden after a download, or Mono without a window manager).
+                bool wasHidden = !this.Visible;
                 this.Show();
-                if (this.WindowState == FormWindowState.Minimized)
+                if (this.WindowState == FormWindowState.Minimized || wasHidden)
                 {
                     this.WindowState = FormWindowState.Normal;
                     this.Activate();
@@ -803,6 +805,8 @@ namespace Open_Locally
 		{
 			if (disposing && components != null)
 			{
+				// Taken out of the tray first: Mono's tray icon, disposed while shown, blocks or crashes the exit.
+				CyvoTroNotify.Visible = false;
 				components.Dispose();
 			}
 			base.Dispose(disposing);
