@@ -54,6 +54,18 @@ namespace Open_Locally.Tests
         }
 
         [Fact]
+        public void TokenWithAnEmptyFieldIsRefusedBeforeAnyRequest()
+        {
+            string json = "{\"rest_service\":\"http://127.0.0.1:1/rest\",\"type\":\"plain\",\"file_id\":\"\",\"token\":\"t\","
+                + "\"parentfolder_id\":\"root\",\"filename\":\"empty-id.txt\",\"can_write\":\"true\",\"signature\":\"s\"}";
+            using (Running agent = Host.Agent(Host.Link("json", json)))
+            {
+                Assert.True(Host.AnsweredAndEnded(agent), agent.Output);
+                Assert.False(Directory.Exists(Host.TempCopies));
+            }
+        }
+
+        [Fact]
         public void UnknownFileIdFetchesNothing()
         {
             using (Running agent = Host.Agent(Host.Link("file", "nowhere.txt")))

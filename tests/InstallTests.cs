@@ -26,6 +26,14 @@ namespace Open_Locally.Tests
                 Host.Run("csharp", "-r:MelreMex.exe -e \"new Open_Locally.InstallerClass().Uninstall(null);\"");
                 Assert.False(Directory.Exists(Protocol));
                 Assert.DoesNotContain("CyvoTroLaunchPadAgent", File.ReadAllText(VersionVector));
+
+                // Without the protocol the agent says it cannot launch, fetches nothing and ends.
+                using (Running agent = Host.Agent(Host.Link("file", "unregistered.txt")))
+                {
+                    Assert.True(Host.Eventually(() => Host.Shown(Host.Message("OpenLocally"))), agent.Output);
+                    Assert.True(Host.AnsweredAndEnded(agent), agent.Output);
+                    Assert.False(File.Exists(Path.Combine(Host.TempCopies, "unregistered.txt")));
+                }
             }
             finally
             {
