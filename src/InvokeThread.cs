@@ -39,7 +39,7 @@ namespace Open_Locally
         private Label InvokeThread_l3 = new Label();
         private Label InvokeThread_l4 = new Label();
         private Process File_Open_Process = null;
-        private static string FileExtensionImagesPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "File_Images") + System.IO.Path.DirectorySeparatorChar;
+        private static string FileExtensionImagesPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "File_Images") + Path.DirectorySeparatorChar;
         private PictureBox pB = new PictureBox();
         private DownloadFileStreamToObjectRequest oDownloadFileStreamToObjectRequest = new DownloadFileStreamToObjectRequest();
         private DownloadFileStreamToObjectResponse oDownloadFileStreamToObjectResponse = new DownloadFileStreamToObjectResponse();
@@ -712,7 +712,7 @@ namespace Open_Locally
                 {
                     if (!FileProtocolDeclaration(extension))
                     {
-                        string pathDotnetCoreExeFolder = Path.Combine(Path.GetTempPath(), "CyvoTro_LaunchPad_Agent") + System.IO.Path.DirectorySeparatorChar;
+                        string pathDotnetCoreExeFolder = tempFolderPath;
                         if (!Directory.Exists(pathDotnetCoreExeFolder))
                         {
                             Directory.CreateDirectory(pathDotnetCoreExeFolder);

@@ -7,7 +7,8 @@ namespace Open_Locally.Tests
 {
     public class CryptoTests
     {
-        private static JObject Decrypt(string link)
+        /// <summary>The JSON a link's token holds, as the agent decrypts it.</summary>
+        public static JObject Decrypt(string link)
         {
             return JObject.Parse(new AESEncryptDecrypt().AESDecrypt(link.Substring(link.IndexOf("token=") + 6)));
         }

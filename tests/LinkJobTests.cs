@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using CyvoTro;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -40,8 +39,7 @@ namespace Open_Locally.Tests
         [Fact]
         public void PingWithAChangedSignatureSendsNothing()
         {
-            string link = Host.Link("ping");
-            JObject json = JObject.Parse(new AESEncryptDecrypt().AESDecrypt(link.Substring(link.IndexOf("token=") + 6)));
+            JObject json = CryptoTests.Decrypt(Host.Link("ping"));
             string signature = (string)json["signature"];
             json["signature"] = (signature[0] == 'A' ? "B" : "A") + signature.Substring(1);
             int before = portal.Count("POST /ping");

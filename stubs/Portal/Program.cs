@@ -156,8 +156,9 @@ namespace Portal
             }
             else if (route[0] == "files")
             {
-                Console.WriteLine(line + " sent " + new FileInfo(path).Length + " bytes");
-                Send(context, File.ReadAllBytes(path));
+                byte[] data = File.ReadAllBytes(path);
+                Console.WriteLine(line + " sent " + data.Length + " bytes");
+                Send(context, data);
             }
             else if (route[0] == "cdn" || (request.HttpMethod == "POST" && request.Headers["isclose"] != "0" && body.Length > 0))
             {
