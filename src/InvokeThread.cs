@@ -145,7 +145,7 @@ namespace Open_Locally
                             DownloadFileStreamToObjectResponse oDownloadFileStreamToObjectResponse = new DownloadFileStreamToObjectResponse();
                             filename = oDownloadFileStreamToObjectRequest.filename;
                             string ext = System.IO.Path.GetExtension(filename);
-                            ext = (FileExtensionImagesPath + ext.Substring(1, ext.Length - 1) + ".png");
+                            ext = (FileExtensionImagesPath + ext.TrimStart('.') + ".png");
                             if (File.Exists(ext))
                             {
                                 pB.ImageLocation = ext;
@@ -242,6 +242,7 @@ namespace Open_Locally
                                 NotifyRefreshtimer = new System.Threading.Timer((eNotify) => { Notification_Error_Image(); }, null, TimeSpan.Zero, TimeSpan.FromMilliseconds((300)));
                                 ShowInFolderImageActive.Visible = false;
                                 InvokeThread_l1.Text = filename;
+                                InvokeThread_l2.AutoSize = true;
                                 InvokeThread_l2.ForeColor = System.Drawing.Color.OrangeRed;
                                 InvokeThread_l2.Text = oDownloadFileStreamToObjectResponse.ResultDescription;
                                 log.Error(oDownloadFileStreamToObjectResponse.ResultDescription);
@@ -424,6 +425,7 @@ namespace Open_Locally
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                oDownloadFileStreamToObjectResponse.ResultDescription = ex.Message;
             }
             return oDownloadFileStreamToObjectResponse;
         }
@@ -680,7 +682,9 @@ namespace Open_Locally
                 double bytesIn = double.Parse(e.BytesReceived.ToString());
                 double totalBytes = double.Parse(e.TotalBytesToReceive.ToString());
                 double percentage = bytesIn / totalBytes * 100;
-                InvokeThread_pb.Value = int.Parse(Math.Truncate(percentage).ToString());
+                // A server that sends no length gives a total of -1: the bar then stays as it is.
+                if (totalBytes > 0)
+                    InvokeThread_pb.Value = int.Parse(Math.Truncate(percentage).ToString());
                 InvokeThread_l4.Text = BytesToString(bytesIn);
             }
             catch (Exception ex)
@@ -696,6 +700,16 @@ namespace Open_Locally
                 InvokeThread_l2.Show();
                 InvokeThread_pb.Hide();
                 ParentForm.TopMost = false;
+                if (e.Error != null)
+                {
+                    // A failed download is not opened: the row says why, as when the portal refuses the file.
+                    NotifyRefreshtimer = new System.Threading.Timer((eNotify) => { Notification_Error_Image(); }, null, TimeSpan.Zero, TimeSpan.FromMilliseconds((300)));
+                    ShowInFolderImageActive.Visible = false;
+                    InvokeThread_l2.ForeColor = System.Drawing.Color.OrangeRed;
+                    InvokeThread_l2.Text = (e.Error.InnerException ?? e.Error).Message;
+                    log.Error(InvokeThread_l2.Text);
+                    return;
+                }
                 InvokeThread_l4.ForeColor = Color.FromArgb(39, 39, 39);
                 ShowInFolderImageActive.ImageLocation = FileExtensionImagesPath + "open.png";
                 InvokeThread_l2.Text = CommonMessages.FileDownloadedSuccessfully;
@@ -1024,6 +1038,12 @@ namespace Open_Locally
         {
             try
             {
+                if (e.Error != null)
+                {
+                    // The CDN did not take the file: nothing is committed, the failure shows as the portal's does.
+                    UploadClient_WEBAPIUploadDataCompleted(sender, e);
+                    return;
+                }
                 string uploadData = "";
                 byte[] data = System.Text.Encoding.UTF8.GetBytes(uploadData);
 

@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Text;
 using System.Threading;
 using Xunit;
 
@@ -76,6 +80,113 @@ namespace Open_Locally.Tests
                 Assert.False(File.Exists(Path.Combine(Host.TempCopies, "nowhere.txt")));
                 Assert.False(agent.Process.HasExited);
             }
+        }
+
+        [Fact]
+        public void FileWithoutAnExtensionIsDownloaded()
+        {
+            using (Running agent = Host.Agent(portal.File("README")))
+            {
+                Assert.True(Host.Eventually(() => portal.Log.Contains("GET /files fileid=README sent")), portal.Log + agent.Output);
+                Thread.Sleep(3000);
+                Assert.False(Host.Shown(Host.Message("OpenLocally")), "an error box is shown");
+                Assert.False(agent.Process.HasExited, agent.Output);
+            }
+        }
+
+        [Fact]
+        public void DownloadWithoutALengthIsOpenedWithoutAnErrorBox()
+        {
+            using (ScriptedPortal scripted = new ScriptedPortal(null, null))
+            using (Running agent = Host.Agent(scripted.Link("nolength.txt", "plain")))
+            {
+                Assert.True(agent.Printed("xdg-open: opened"), agent.Output);
+                Assert.False(Host.Shown(Host.Message("OpenLocally")), "an error box is shown");
+            }
+        }
+
+        [Fact]
+        public void FailedDownloadIsNeitherOpenedNorShownAsDownloaded()
+        {
+            using (ScriptedPortal scripted = new ScriptedPortal("http://127.0.0.1:8766/broken", null))
+            using (Running agent = Host.Agent(scripted.Link("broken.txt", "plain")))
+            {
+                Assert.True(Host.Eventually(() => scripted.Received("GET /broken")), agent.Output);
+                Thread.Sleep(3000);
+                Assert.DoesNotContain("xdg-open: opened", agent.Output);
+                Assert.False(Host.Shown(Host.Message("OpenLocally")), "an error box is shown");
+                Assert.False(agent.Process.HasExited, agent.Output);
+            }
+        }
+
+        [Fact]
+        public void RefusedCdnUploadIsNotCommittedAndTheLocalCopyIsKept()
+        {
+            using (ScriptedPortal scripted = new ScriptedPortal(null, "http://127.0.0.1:8766/broken"))
+            using (Running agent = Host.Agent(scripted.Link("refused.txt", "cloud")))
+            {
+                Assert.True(Host.Eventually(() => scripted.Received("PUT /broken")), agent.Output);
+                Thread.Sleep(3000);
+                Assert.False(scripted.Received("POST /rest"), "the upload is committed");
+                Assert.True(File.Exists(Path.Combine(Host.TempCopies, "refused.txt")));
+            }
+        }
+    }
+
+    /// <summary>
+    /// A portal the test answers itself, for what the stand-in never does: it sends the file with no
+    /// length (chunked), and its /broken address fails (500), for the download or the CDN.
+    /// </summary>
+    public sealed class ScriptedPortal : IDisposable
+    {
+        const string Url = "http://127.0.0.1:8766/";
+        private readonly List<string> Requests = new List<string>();
+        private readonly HttpListener listener = new HttpListener();
+
+        public ScriptedPortal(string directurl, string cdnurl)
+        {
+            listener.Prefixes.Add(Url);
+            listener.Start();
+            new Thread(() =>
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext context;
+                    try { context = listener.GetContext(); }
+                    catch (HttpListenerException) { return; }
+                    string path = context.Request.Url.AbsolutePath;
+                    lock (Requests) Requests.Add(context.Request.HttpMethod + " " + path);
+                    if (path == "/broken")
+                    {
+                        context.Response.StatusCode = 500;
+                        context.Response.Close();
+                        continue;
+                    }
+                    string answer = path == "/files" ? "first line\n" : context.Request.HttpMethod == "GET"
+                        ? "{\"directurl\":\"" + (directurl ?? Url + "files") + "\",\"cdnurl\":\"" + (cdnurl ?? Url + "cdn") + "\",\"ResultCode\":\"1\",\"ResultDescription\":\"\"}"
+                        : "{\"ResultCode\":\"1\",\"ResultDescription\":\"\"}";
+                    context.Response.SendChunked = true;
+                    byte[] data = Encoding.UTF8.GetBytes(answer);
+                    context.Response.OutputStream.Write(data, 0, data.Length);
+                    context.Response.Close();
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        public bool Received(string request)
+        {
+            lock (Requests) return Requests.Contains(request);
+        }
+
+        public string Link(string filename, string type)
+        {
+            return Host.Link("json", "{\"rest_service\":\"" + Url + "rest\",\"type\":\"" + type + "\",\"file_id\":\"" + filename + "\",\"token\":\"t\","
+                + "\"parentfolder_id\":\"root\",\"filename\":\"" + filename + "\",\"can_write\":\"true\",\"signature\":\"s\"}");
+        }
+
+        public void Dispose()
+        {
+            listener.Close();
         }
     }
 }
