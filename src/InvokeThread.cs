@@ -473,7 +473,7 @@ namespace Open_Locally
             DateTime dTimeStart = fileUploadTime;
             DateTime dTimeEnd = DateTime.Now;
             TimeSpan oTimeSpan = dTimeEnd.Subtract(dTimeStart);
-            int nMinutes = oTimeSpan.Minutes;
+            int nMinutes = (int)oTimeSpan.TotalMinutes;
             int nDays = (nMinutes - (nMinutes % 60)) / 60;
             string strDuration = nDays +
                 ":" + (nMinutes - (nDays * 60));
@@ -865,10 +865,14 @@ namespace Open_Locally
         }
         public void SetAnimationClip(Bitmap[] bitmap)
         {
-            m_animationIcons = new Icon[bitmap.Length];
-            for (int i = 0; i < bitmap.Length; i++)
+            // Made once: each icon holds a handle of its own, and this runs on every tick of the animation.
+            if (m_animationIcons == null)
             {
-                m_animationIcons[i] = Icon.FromHandle(((Bitmap)(bitmap[i])).GetHicon());
+                m_animationIcons = new Icon[bitmap.Length];
+                for (int i = 0; i < bitmap.Length; i++)
+                {
+                    m_animationIcons[i] = Icon.FromHandle(((Bitmap)(bitmap[i])).GetHicon());
+                }
             }
             if (m_currIndex > (m_animationIcons.Length - 1))
             {
@@ -908,20 +912,24 @@ namespace Open_Locally
             Bitmap BitmapStrip = new Bitmap(errorImage);
             Rectangle cloneRect = new Rectangle(0, 0, 22, 20);
             Bitmap cloneBitmap = BitmapStrip.Clone(cloneRect, (BitmapStrip).PixelFormat);
-            NotifyIcon.Icon = Icon.FromHandle(BitmapStrip.GetHicon());
+            NotifyIcon.Icon = Icon.FromHandle(cloneBitmap.GetHicon());
             NotificationtimerIcon.Stop();
             NotificationtimerIcon.Dispose();
-            NotifyRefreshtimer.Dispose();
+            // The timer's first call can come before its constructor has returned into the field.
+            if (NotifyRefreshtimer != null)
+                NotifyRefreshtimer.Dispose();
         }
         private void Notification_Info_Image()
         {
             Bitmap BitmapStrip = new Bitmap(infoImage);
             Rectangle cloneRect = new Rectangle(0, 0, 22, 20);
             Bitmap cloneBitmap = BitmapStrip.Clone(cloneRect, (BitmapStrip).PixelFormat);
-            NotifyIcon.Icon = Icon.FromHandle(BitmapStrip.GetHicon());
+            NotifyIcon.Icon = Icon.FromHandle(cloneBitmap.GetHicon());
             NotificationtimerIcon.Stop();
             NotificationtimerIcon.Dispose();
-            NotifyRefreshtimer.Dispose();
+            // The timer's first call can come before its constructor has returned into the field.
+            if (NotifyRefreshtimer != null)
+                NotifyRefreshtimer.Dispose();
         }
         private void NotifyIconUpdate()
         {
@@ -1116,7 +1124,7 @@ namespace Open_Locally
                             InvokeThread_l2.Text = CommonMessages.FileUploaded + CommonMessages.fewsecondsago;
                             isUpload = true;
                             fileUploadTime = DateTime.Now;
-                            timer = new System.Threading.Timer((evn) => { FileUploadedTime(); }, null, TimeSpan.Zero, TimeSpan.FromMinutes(1));
+                            timer = new System.Threading.Timer((evn) => { ParentForm.BeginInvoke((MethodInvoker)FileUploadedTime); }, null, TimeSpan.Zero, TimeSpan.FromMinutes(1));
 
                             if (File.Exists(filePath))
                             {
@@ -1214,9 +1222,10 @@ namespace Open_Locally
 
                 clientForIsClose.UploadDataAsync(new Uri(rest_service), "POST", data);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                MessageBox.Show((ex.InnerException ?? ex).Message, CommonMessages.OpenLocally);
+                log.Error(ex.Message);
             }
         }
 
@@ -1232,6 +1241,8 @@ namespace Open_Locally
             OpenFilemenuItem.Click += new System.EventHandler(menuItem_Click);
             ChildForm.ContextMenu = OpenFilecontextMenu;
             ShowInFolderImageActive.Size = new System.Drawing.Size(30, 30);
+            // Registered once: the constructor has already added it.
+            ShowInFolderImageActive.Click -= new System.EventHandler(menuItem_Click);
             ShowInFolderImageActive.Click += new System.EventHandler(menuItem_Click);
         }
     }
