@@ -263,6 +263,7 @@ namespace Open_Locally
                         }
                         catch
                         {
+                            MessageBox.Show(Open_Locally.Properties.CommonMessages.UnableToLaunchApp + ":" + ProcessName);
                         }
                     }
                     if (oLocalApp.LocalAppLaunchType.ToUpper() == "LOCALAPP")
@@ -449,7 +450,7 @@ namespace Open_Locally
                 string errstr = string.Empty;
                 if (!string.IsNullOrEmpty(oLocalApp_Param))
                     errstr = ": " + oLocalApp_Param + " with ";
-                MessageBox.Show(Open_Locally.Properties.CommonMessages.UnableToLaunchApp + " " + errstr + string.Join(", ", oLocalApp_Param));
+                MessageBox.Show(Open_Locally.Properties.CommonMessages.UnableToLaunchApp + " " + errstr + defaultPath);
                 oDownloadFileStreamToObjectRequest.token = "";
                 return oDownloadFileStreamToObjectRequest;
             }
@@ -740,6 +741,8 @@ namespace Open_Locally
                 oshowInFolderBox.Size = new System.Drawing.Size(20, 20);
                 divPanel.Controls.Add(oshowInFolderBox);
  
+            if (i > PanelBox.Length)
+                Array.Resize(ref PanelBox, PanelBox.Length + 100);
             PanelBox[i - 1] = divPanel;
             FileBoxPanel.Controls.Clear();
             FileBoxPanel.ColumnStyles.Clear();

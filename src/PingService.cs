@@ -43,11 +43,11 @@ namespace Open_Locally
                 string callStatus = string.Empty;
                 string resultMessage = string.Empty;
                 ASCIIEncoding encoding = new ASCIIEncoding();
-                // The token and version are concatenated without URL encoding, so characters such
-                // as '&' or '=' in the token would split the form fields.
-                string _data = "token=" + oPingCallBack.token;
+                // The token is URL encoded, as a base64 token's '+', '/' and '=' would otherwise
+                // change or split the form fields.
+                string _data = "token=" + HttpUtility.UrlEncode(oPingCallBack.token);
                 _data = _data + "&version=" + appversion;
-                // ASCII encoding turns any non-ASCII character in the token or version into '?'.
+                // ASCII encoding turns any non-ASCII character in the version into '?'.
                 byte[] data = encoding.GetBytes(_data);
                 // This sets the process-wide protocol list, so it affects every later request in
                 // the process, not only this one.

@@ -203,6 +203,9 @@ namespace Open_Locally
                             // dialogs.
                             verVec.DeleteValue("CyvoTroLaunchPadAgent");
                         }
+                        verVec.Close();
+                        n.Close();
+                        m.Close();
 
                     }
                 }
