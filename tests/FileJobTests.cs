@@ -108,7 +108,7 @@ namespace Open_Locally.Tests
         [Fact]
         public void FailedDownloadIsNeitherOpenedNorShownAsDownloaded()
         {
-            using (ScriptedPortal scripted = new ScriptedPortal("http://127.0.0.1:8766/broken", null))
+            using (ScriptedPortal scripted = new ScriptedPortal(ScriptedPortal.Url + "broken", null))
             using (Running agent = Host.Agent(scripted.Link("broken.txt", "plain")))
             {
                 Assert.True(Host.Eventually(() => scripted.Received("GET /broken")), agent.Output);
@@ -122,7 +122,7 @@ namespace Open_Locally.Tests
         [Fact]
         public void RefusedCdnUploadIsNotCommittedAndTheLocalCopyIsKept()
         {
-            using (ScriptedPortal scripted = new ScriptedPortal(null, "http://127.0.0.1:8766/broken"))
+            using (ScriptedPortal scripted = new ScriptedPortal(null, ScriptedPortal.Url + "broken"))
             using (Running agent = Host.Agent(scripted.Link("refused.txt", "cloud")))
             {
                 Assert.True(Host.Eventually(() => scripted.Received("PUT /broken")), agent.Output);
@@ -139,7 +139,7 @@ namespace Open_Locally.Tests
     /// </summary>
     public sealed class ScriptedPortal : IDisposable
     {
-        const string Url = "http://127.0.0.1:8766/";
+        public const string Url = "http://127.0.0.1:8766/";
         private readonly List<string> Requests = new List<string>();
         private readonly HttpListener listener = new HttpListener();
 
